@@ -129,7 +129,7 @@ namespace Callaro.Attributes.Tests
         }
 
         [Fact]
-        public void File_With_No_Records_Fails_Every_Call()
+        public void File_With_No_Records_Has_None_To_Read_Or_Find()
         {
             Attributes oAttributes = new Attributes(Write_File(""));
 
