@@ -79,7 +79,7 @@ namespace Callaro.Attributes
             return "//" + Constants_Attributes.TABLE;
         }
 
-        private string Build_SpecProgram_XPath(string sValue)
+        private string Build_Specified_Record_XPath(string sValue)
         {
             // Matches only records whose name attribute equals sValue exactly. The value goes
             // through XPath_Literal so quotes in it cannot end the literal early.
@@ -147,7 +147,7 @@ namespace Callaro.Attributes
 
         public bool Update_Attribute(string AttributeName, string Value)
         {
-            string sql = this.Build_SpecProgram_XPath(AttributeName);
+            string sql = this.Build_Specified_Record_XPath(AttributeName);
 
             try
             {
