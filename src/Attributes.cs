@@ -147,12 +147,12 @@ namespace Callaro.Attributes
 
         public bool Update_Attribute(string AttributeName, string Value)
         {
-            string sql = this.Build_Specified_Record_XPath(AttributeName);
+            string sXPath = this.Build_Specified_Record_XPath(AttributeName);
 
             try
             {
                 // Only the first record with this name is changed.
-                XmlNode xNode = this.m_XmlDoc.SelectSingleNode(sql);
+                XmlNode xNode = this.m_XmlDoc.SelectSingleNode(sXPath);
 
                 if (xNode == null)
                     return false;
